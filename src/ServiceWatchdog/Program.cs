@@ -1,0 +1,310 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Reflection;
+using System.Runtime.CompilerServices;
+using System.ServiceProcess;
+using Belrabex.Utilities;
+using log4net;
+
+namespace ServiceWatchdog
+{
+	/// <summary>
+	/// Allows one running copy per executable path. Only a sole copy acts on the service, and the
+	/// process always ends through Environment.Exit.
+	/// </summary>
+	internal static class Program
+	{
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		[STAThread]
+		private static void Main(string[] args)
+		{
+			try
+			{
+				// Counts running processes whose main module path matches this one, including this
+				// process itself.
+				int num = 0;
+				Program.SetupLogging();
+				Process currentProcess = Process.GetCurrentProcess();
+				Process[] processes = Process.GetProcesses();
+				for (int i = 0; i < processes.Length; i++)
+				{
+					try
+					{
+						// MainModule throws for processes this one cannot open, such as system or
+						// other-user processes. The inner catch logs that and keeps scanning.
+						if (processes[i].MainModule != null && (currentProcess != null && currentProcess.MainModule != null) && processes[i].MainModule.FileName.ToUpper().Equals(currentProcess.MainModule.FileName.ToUpper()))
+						{
+							num++;
+						}
+					}
+					catch (Exception ex)
+					{
+						Program.Log.Debug("Inner exception: " + processes[i].ProcessName, ex);
+					}
+				}
+				// A count of 1 means only this process runs from this path. A higher count means
+				// another copy is active, so this one exits without touching the service.
+				if (num <= 1)
+				{
+					Program.Log.Debug("Starting service control panel interface...");
+					ServiceController serviceController = new ServiceController("AlvelioService");
+					ServiceControllerStatus status = serviceController.Status;
+					// With no argument the service is left untouched. Only args[0] is read.
+					if (args.Length > 0)
+					{
+						Program.ServiceCommand threadProcInput = new Program.ServiceCommand();
+						threadProcInput.SetCommand(args[0].ToString());
+						threadProcInput.SetController(serviceController);
+						Program.ProcessCommand(threadProcInput);
+					}
+				}
+			}
+			catch (Exception ex2)
+			{
+				Program.Log.Debug("Main: ", ex2);
+			}
+			Environment.Exit(0);
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		private static void SetupLogging()
+		{
+			try
+			{
+				Log4NetSetup.Setup("Alvelio.Log", false);
+			}
+			catch (Exception ex)
+			{
+				Program.Log.Error("SetupLogging: ", ex);
+			}
+		}
+
+		/// <summary>
+		/// Handles the commands start, stop and restart, matched case-insensitively. Any other word
+		/// does nothing. A null argument ends the process.
+		/// </summary>
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		private static void ProcessCommand(object n)
+		{
+			if (n == null)
+			{
+				Environment.Exit(0);
+			}
+			try
+			{
+				Program.ServiceCommand serviceCommand = (Program.ServiceCommand)n;
+				// Status is read once here. The branches below compare against this snapshot, not
+				// against a refreshed value.
+				ServiceControllerStatus status = serviceCommand.GetController().Status;
+				string folderPath = Environment.GetFolderPath(Environment.SpecialFolder.System);
+				ProcessStartInfo startInfo = new ProcessStartInfo
+				{
+					FileName = folderPath + "\\net.exe",
+					UseShellExecute = false,
+					CreateNoWindow = true,
+					Verb = "runas"
+				};
+				string text;
+				// ToLower throws if the command is null, and the outer catch logs that.
+				if ((text = serviceCommand.GetCommand().ToLower()) != null)
+				{
+					if (!(text == "start"))
+					{
+						if (!(text == "stop"))
+						{
+							if (text == "restart")
+							{
+								Program.Log.Debug("starting..");
+								// Restart reuses the same command object: it runs a full stop,
+								// then a full start, including the tray launch.
+								serviceCommand.SetCommand("stop");
+								Program.ProcessCommand(serviceCommand);
+								serviceCommand.SetCommand("start");
+								Program.ProcessCommand(serviceCommand);
+								Program.Log.Debug("finished");
+							}
+						}
+						else
+						{
+							Program.Log.Debug("stopping ..");
+							if (status.Equals(ServiceControllerStatus.Running))
+							{
+								Program.Log.Debug("already running, skipping start .. ");
+							}
+							else if (status.Equals(ServiceControllerStatus.StartPending))
+							{
+								Program.Log.Debug("waiting for service to start .. ");
+								serviceCommand.GetController().WaitForStatus(ServiceControllerStatus.Running);
+							}
+							// A Stopped snapshot skips Stop, which would otherwise throw on an
+							// already stopped service.
+							if (!status.Equals(ServiceControllerStatus.Stopped))
+							{
+								serviceCommand.GetController().Stop();
+								serviceCommand.GetController().WaitForStatus(ServiceControllerStatus.Stopped);
+							}
+							Program.Log.Debug("stopped.");
+						}
+					}
+					else
+					{
+						Program.Log.Debug("restarting...");
+						if (status.Equals(ServiceControllerStatus.Stopped) || status.Equals(ServiceControllerStatus.Paused))
+						{
+							Program.Log.Debug("already stopped, skipping stop .. ");
+						}
+						else if (status.Equals(ServiceControllerStatus.StopPending))
+						{
+							Program.Log.Debug("waiting for service to stop .. ");
+							serviceCommand.GetController().WaitForStatus(ServiceControllerStatus.Stopped);
+						}
+						else if (status.Equals(ServiceControllerStatus.PausePending))
+						{
+							Program.Log.Debug("waiting for service to pause .. ");
+							serviceCommand.GetController().WaitForStatus(ServiceControllerStatus.Paused);
+						}
+						// Every snapshot other than Running issues Start and waits. WaitForStatus
+						// has no timeout, so a service that never reaches Running blocks here.
+						if (!status.Equals(ServiceControllerStatus.Running))
+						{
+							serviceCommand.GetController().Start();
+							serviceCommand.GetController().WaitForStatus(ServiceControllerStatus.Running);
+						}
+						Program.Log.Debug("restarted");
+						// The tray program is launched only after the start path, so restart
+						// launches it too.
+						Program.StartTrayProcess("/Alvelio_Service");
+					}
+				}
+			}
+			catch (Exception ex)
+			{
+				Program.Log.Debug("processThread: " + ex.ToString());
+			}
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		private static void StartTrayProcess(string n)
+		{
+			try
+			{
+				string a = Program.GetOSName();
+				// Shell execution is used only when GetOSName returns XP or 2003. For any
+				// unrecognised version it returns an empty string, which selects direct creation.
+				bool useShellExecute = a.ToLower().Equals("xp") || a.ToLower().Equals("2003");
+				try
+				{
+					string str = Program.GetAssemblyDirectory();
+					string str2 = str + "\\Setup_HEPtray.exe";
+					ProcessStartInfo startInfo = new ProcessStartInfo
+					{
+						FileName = str2,
+						Arguments = n,
+						UseShellExecute = useShellExecute,
+						Verb = "runas"
+					};
+					// The returned Process is disposed at once. The launched program keeps running
+					// on its own.
+					using (Process.Start(startInfo))
+					{
+						Program.Log.Debug("startTrayProcess: " + str2);
+					}
+				}
+				catch (Exception ex)
+				{
+					Program.Log.Debug("startTrayProcess", ex);
+				}
+			}
+			catch (Exception ex2)
+			{
+				Program.Log.Debug("startTrayProcess: ", ex2);
+			}
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		private static string GetOSName()
+		{
+			OperatingSystem oSVersion = Environment.OSVersion;
+			Version version = oSVersion.Version;
+			string text = string.Empty;
+			if (oSVersion.Platform == PlatformID.Win32Windows)
+			{
+				switch (version.Minor)
+				{
+				case 0:
+					text = "95";
+					break;
+				case 10:
+					text = ((version.Revision.ToString() == "2222A") ? "98SE" : "98");
+					break;
+				case 90:
+					text = "Me";
+					break;
+				}
+			}
+			else if (oSVersion.Platform == PlatformID.Win32NT)
+			{
+				// NT major 5 with a nonzero minor, and major 6 with any minor except 0, each map
+				// to a single name.
+				switch (version.Major)
+				{
+				case 3:
+					text = "NT 3.51";
+					break;
+				case 4:
+					text = "NT 4.0";
+					break;
+				case 5:
+					text = ((version.Minor == 0) ? "2000" : "XP");
+					break;
+				case 6:
+					text = ((version.Minor == 0) ? "Vista" : "7");
+					break;
+				}
+			}
+			return text;
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		private static string GetAssemblyDirectory()
+		{
+			// The tray setup program is looked up beside this executable, not in the working
+			// directory.
+			return Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
+		}
+
+		private static readonly ILog Log = LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
+
+		internal class ServiceCommand
+		{
+			[MethodImpl(MethodImplOptions.NoInlining)]
+			public string GetCommand()
+			{
+				return this.command;
+			}
+
+			[MethodImpl(MethodImplOptions.NoInlining)]
+			public void SetCommand(string n)
+			{
+				this.command = n;
+			}
+
+			[MethodImpl(MethodImplOptions.NoInlining)]
+			public ServiceController GetController()
+			{
+				return this.controller;
+			}
+
+			[MethodImpl(MethodImplOptions.NoInlining)]
+			public void SetController(ServiceController n)
+			{
+				this.controller = n;
+			}
+
+			private string command;
+
+			private ServiceController controller;
+		}
+	}
+}
