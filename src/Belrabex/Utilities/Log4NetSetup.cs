@@ -1,6 +1,5 @@
 using log4net.Appender;
 using log4net.Config;
-using log4net.Core;
 using log4net.Layout;
 
 namespace Belrabex.Utilities
@@ -19,8 +18,7 @@ namespace Belrabex.Utilities
 			{
 				File = fileName,
 				AppendToFile = append,
-				Layout = layout,
-				Threshold = Level.Debug
+				Layout = layout
 			};
 			appender.ActivateOptions();
 			BasicConfigurator.Configure(appender);
