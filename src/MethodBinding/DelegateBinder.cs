@@ -18,7 +18,7 @@ namespace MethodBinding
 				// Each field's token, offset by 0x06000000, must resolve to a method. Field order
 				// and method order must therefore line up.
 				MethodInfo methodInfo = (MethodInfo)DelegateBinder.module.ResolveMethod(fieldInfo.MetadataToken + 100663296);
-				fieldInfo.SetValue(null, Delegate.CreateDelegate(type, methodInfo));
+				fieldInfo.SetValue(null, Delegate.CreateDelegate(fieldInfo.FieldType, methodInfo));
 			}
 		}
 

@@ -138,10 +138,13 @@ namespace ServiceWatchdog
 								serviceCommand.GetController().WaitForStatus(ServiceControllerStatus.Running);
 							}
 							// A Stopped snapshot skips Stop, which would otherwise throw on an
-							// already stopped service.
+							// already stopped service. A StopPending one skips Stop too, and only waits.
 							if (!status.Equals(ServiceControllerStatus.Stopped))
 							{
-								serviceCommand.GetController().Stop();
+								if (!status.Equals(ServiceControllerStatus.StopPending))
+								{
+									serviceCommand.GetController().Stop();
+								}
 								serviceCommand.GetController().WaitForStatus(ServiceControllerStatus.Stopped);
 							}
 							Program.Log.Debug("stopped.");
@@ -164,11 +167,20 @@ namespace ServiceWatchdog
 							Program.Log.Debug("waiting for service to pause .. ");
 							serviceCommand.GetController().WaitForStatus(ServiceControllerStatus.Paused);
 						}
-						// Every snapshot other than Running issues Start and waits. WaitForStatus
-						// has no timeout, so a service that never reaches Running blocks here.
+						// Every snapshot other than Running waits for Running: a paused service is
+						// continued, a start-pending one only waited for, and any other one started.
+						// WaitForStatus has no timeout, so a service that never reaches Running
+						// blocks here.
 						if (!status.Equals(ServiceControllerStatus.Running))
 						{
-							serviceCommand.GetController().Start();
+							if (status.Equals(ServiceControllerStatus.Paused) || status.Equals(ServiceControllerStatus.PausePending))
+							{
+								serviceCommand.GetController().Continue();
+							}
+							else if (!status.Equals(ServiceControllerStatus.StartPending))
+							{
+								serviceCommand.GetController().Start();
+							}
 							serviceCommand.GetController().WaitForStatus(ServiceControllerStatus.Running);
 						}
 						Program.Log.Debug("restarted");
@@ -236,7 +248,7 @@ namespace ServiceWatchdog
 					text = "95";
 					break;
 				case 10:
-					text = ((version.Revision.ToString() == "2222A") ? "98SE" : "98");
+					text = ((version.Build == 2222) ? "98SE" : "98");
 					break;
 				case 90:
 					text = "Me";

@@ -32,6 +32,11 @@ namespace System.ServiceProcess
 			File.WriteAllText(this.statusFile, ServiceControllerStatus.Running.ToString());
 		}
 
+		public void Continue()
+		{
+			File.WriteAllText(this.statusFile, ServiceControllerStatus.Running.ToString());
+		}
+
 		public void Stop()
 		{
 			File.WriteAllText(this.statusFile, ServiceControllerStatus.Stopped.ToString());
