@@ -34,7 +34,7 @@ namespace System.ServiceProcess
 
 		public void Continue()
 		{
-			File.WriteAllText(this.statusFile, ServiceControllerStatus.Running.ToString());
+			this.Start();
 		}
 
 		public void Stop()
