@@ -1,12 +1,10 @@
 using System;
 using System.Reflection;
-using System.Runtime.CompilerServices;
 
 namespace MethodBinding
 {
 	internal class DelegateBinder
 	{
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		internal static void BindDelegates(int typemdt)
 		{
 			// 33554432 is 0x02000000, the type-definition table prefix. It turns the row number

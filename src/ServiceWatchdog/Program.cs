@@ -2,7 +2,6 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Reflection;
-using System.Runtime.CompilerServices;
 using System.ServiceProcess;
 using Belrabex.Utilities;
 using log4net;
@@ -15,7 +14,6 @@ namespace ServiceWatchdog
 	/// </summary>
 	internal static class Program
 	{
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		[STAThread]
 		private static void Main(string[] args)
 		{
@@ -67,7 +65,6 @@ namespace ServiceWatchdog
 			Environment.Exit(0);
 		}
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		private static void SetupLogging()
 		{
 			try
@@ -84,7 +81,6 @@ namespace ServiceWatchdog
 		/// Handles the commands start, stop and restart, matched case-insensitively. Any other word
 		/// does nothing. A null argument ends the process.
 		/// </summary>
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		private static void ProcessCommand(object n)
 		{
 			if (n == null)
@@ -196,7 +192,6 @@ namespace ServiceWatchdog
 			}
 		}
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		private static void StartTrayProcess(string n)
 		{
 			try
@@ -234,7 +229,6 @@ namespace ServiceWatchdog
 			}
 		}
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		private static string GetOSName()
 		{
 			OperatingSystem oSVersion = Environment.OSVersion;
@@ -278,7 +272,6 @@ namespace ServiceWatchdog
 			return text;
 		}
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		private static string GetAssemblyDirectory()
 		{
 			// The tray setup program is looked up beside this executable, not in the working
@@ -290,25 +283,21 @@ namespace ServiceWatchdog
 
 		internal class ServiceCommand
 		{
-			[MethodImpl(MethodImplOptions.NoInlining)]
 			public string GetCommand()
 			{
 				return this.command;
 			}
 
-			[MethodImpl(MethodImplOptions.NoInlining)]
 			public void SetCommand(string n)
 			{
 				this.command = n;
 			}
 
-			[MethodImpl(MethodImplOptions.NoInlining)]
 			public ServiceController GetController()
 			{
 				return this.controller;
 			}
 
-			[MethodImpl(MethodImplOptions.NoInlining)]
 			public void SetController(ServiceController n)
 			{
 				this.controller = n;
