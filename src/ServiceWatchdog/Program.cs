@@ -51,10 +51,10 @@ namespace ServiceWatchdog
 					// With no argument the service is left untouched. Only args[0] is read.
 					if (args.Length > 0)
 					{
-						Program.ServiceCommand threadProcInput = new Program.ServiceCommand();
-						threadProcInput.SetCommand(args[0].ToString());
-						threadProcInput.SetController(serviceController);
-						Program.ProcessCommand(threadProcInput);
+						Program.ServiceCommand serviceCommand = new Program.ServiceCommand();
+						serviceCommand.SetCommand(args[0]);
+						serviceCommand.SetController(serviceController);
+						Program.ProcessCommand(serviceCommand);
 					}
 				}
 			}
@@ -81,15 +81,14 @@ namespace ServiceWatchdog
 		/// Handles the commands start, stop and restart, matched case-insensitively. Any other word
 		/// does nothing. A null argument ends the process.
 		/// </summary>
-		private static void ProcessCommand(object n)
+		private static void ProcessCommand(Program.ServiceCommand serviceCommand)
 		{
-			if (n == null)
+			if (serviceCommand == null)
 			{
 				Environment.Exit(0);
 			}
 			try
 			{
-				Program.ServiceCommand serviceCommand = (Program.ServiceCommand)n;
 				// Status is read once here. The branches below compare against this snapshot, not
 				// against a refreshed value.
 				ServiceControllerStatus status = serviceCommand.GetController().Status;
