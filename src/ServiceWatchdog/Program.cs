@@ -191,22 +191,21 @@ namespace ServiceWatchdog
 			}
 		}
 
-		private static void StartTrayProcess(string n)
+		private static void StartTrayProcess(string arguments)
 		{
 			try
 			{
-				string a = Program.GetOSName();
+				string osName = Program.GetOSName();
 				// Shell execution is used only when GetOSName returns XP or 2003. For any
 				// unrecognised version it returns an empty string, which selects direct creation.
-				bool useShellExecute = a.ToLower().Equals("xp") || a.ToLower().Equals("2003");
+				bool useShellExecute = osName.ToLower().Equals("xp") || osName.ToLower().Equals("2003");
 				try
 				{
-					string str = Program.GetAssemblyDirectory();
-					string str2 = str + "\\Setup_HEPtray.exe";
+					string trayPath = Program.GetAssemblyDirectory() + "\\Setup_HEPtray.exe";
 					ProcessStartInfo startInfo = new ProcessStartInfo
 					{
-						FileName = str2,
-						Arguments = n,
+						FileName = trayPath,
+						Arguments = arguments,
 						UseShellExecute = useShellExecute,
 						Verb = "runas"
 					};
@@ -214,7 +213,7 @@ namespace ServiceWatchdog
 					// on its own.
 					using (Process.Start(startInfo))
 					{
-						Program.Log.Debug("startTrayProcess: " + str2);
+						Program.Log.Debug("startTrayProcess: " + trayPath);
 					}
 				}
 				catch (Exception ex)
@@ -287,9 +286,9 @@ namespace ServiceWatchdog
 				return this.command;
 			}
 
-			public void SetCommand(string n)
+			public void SetCommand(string command)
 			{
-				this.command = n;
+				this.command = command;
 			}
 
 			public ServiceController GetController()
@@ -297,9 +296,9 @@ namespace ServiceWatchdog
 				return this.controller;
 			}
 
-			public void SetController(ServiceController n)
+			public void SetController(ServiceController controller)
 			{
-				this.controller = n;
+				this.controller = controller;
 			}
 
 			private string command;
